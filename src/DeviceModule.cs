@@ -1,8 +1,20 @@
 using System;
 using System.Runtime.InteropServices;
 
+internal struct sqlite3
+{
+}
+
+internal struct sqlite3_stmt
+{
+}
+
 internal static unsafe partial class DeviceModule
 {
+    internal static bool IsDllActivated;
+
+    internal static sqlite3* db;
+
     [DllImport("sqlite3", CallingConvention = CallingConvention.Cdecl)]
     public static extern double sqlite3_column_double(sqlite3_stmt* statement, int column);
 
@@ -99,6 +111,10 @@ internal static unsafe partial class DeviceModule
 
     internal static int loadDevice(char* pPath)
     {
+        fixed (sqlite3** pDatabase = &db)
+        {
+            IsDllActivated = sqlite3_open16(pPath, pDatabase) == 0;
+        }
         return 0;
     }
 

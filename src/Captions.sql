@@ -1,0 +1,1 @@
+CREATE TABLE Captions (CaptionID INTEGER, LanguageID INTEGER, Description TEXT);
