@@ -95,7 +95,7 @@ internal static unsafe partial class DeviceModule
         string caption = CaptionManager.GetCaptionString(CaptionID);
         // Length is a byte, so at most 255 characters are copied: a 300-character caption gives
         // 255. No terminating '\0' is written.
-        int count = Math.Min(caption.Length, (int)Length);
+        int count = Math.Min(caption.Length, Length);
         for (int index = 0; index < count; index++)
         {
             pDescription[index] = caption[index];
